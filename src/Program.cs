@@ -1,0 +1,159 @@
+using System;
+using System.Linq;
+using System.Windows.Forms;
+using System.Diagnostics;
+using System.IO;
+using System.Xml;
+using System.Text;
+using System.Net.NetworkInformation;
+
+namespace minelio.eshop.launcher
+{
+    static class Program
+    {
+        /// <summary>
+        /// The main entry point for the application.
+        /// </summary>
+        [STAThread]
+        static void Main()
+        {
+            KillAlreadyOpenProcess();
+            ReadSettings();
+
+            Application.EnableVisualStyles();
+            string computerMac;
+            string cmpDisabled = System.Environment.ExpandEnvironmentVariables("%CommonProgramFiles%\\Solvetro.Launcher");
+
+            string assemblyPath = cmpDisabled + @"\" + Process.GetCurrentProcess().ProcessName + ".txt";
+
+            if (!Directory.Exists(cmpDisabled))
+            {
+                Directory.CreateDirectory(cmpDisabled);
+            }
+
+            string computerMacFromassemblyPathFile = "";
+            string cUsr = "";
+            string cPwd = "";
+
+            if (File.Exists(assemblyPath))
+            {
+                using (StreamReader reader = new StreamReader(assemblyPath))
+                {
+                    computerMacFromassemblyPathFile = reader.ReadToEnd();
+                }
+
+                if (computerMacFromassemblyPathFile.Contains("#"))
+                {
+                    string[] strings = computerMacFromassemblyPathFile.Split('#');
+
+                    computerMacFromassemblyPathFile = strings[0].ToString();
+                    cUsr = strings[1].ToString();
+                    cPwd = strings[2].ToString();
+                }
+            }
+            else
+            {
+                Guid g = Guid.NewGuid();
+                string GuidString = Convert.ToBase64String(g.ToByteArray());
+                GuidString = GuidString.Replace("=", "");
+                GuidString = GuidString.Replace("+", "");
+                computerMac = GuidString;
+
+                computerMacFromassemblyPathFile = computerMac;
+                StringBuilder sb = new StringBuilder();
+                sb.AppendLine(computerMac);
+
+                using (StreamWriter outfile = new StreamWriter(assemblyPath))
+                {
+                    outfile.Write(sb.ToString());
+                }
+            }
+
+            UserAuthentication userAuth = new UserAuthentication();
+            userAuth.textUsername.Text = cUsr;
+            userAuth.textPassword.Text = cPwd;
+
+            string appPath = computerMacFromassemblyPathFile;
+            userAuth.ShowDialog();
+
+            if (userAuth.DialogResult != DialogResult.OK
+                || String.IsNullOrEmpty(userAuth.textUsername.Text)
+                || String.IsNullOrEmpty(userAuth.textPassword.Text))
+                return;
+
+            cUsr = userAuth.textUsername.Text.ToString().TrimEnd();
+            cPwd = userAuth.textPassword.Text.ToString().TrimEnd();
+
+            if (userAuth.checkBoxRememberme.Checked)
+            {
+                computerMac = computerMacFromassemblyPathFile;
+                StringBuilder sb = new StringBuilder();
+                sb.AppendLine(computerMac + "#" + cUsr + "#" + cPwd);
+
+                using (StreamWriter outfile = new StreamWriter(assemblyPath))
+                {
+                    outfile.Write(sb.ToString());
+                }
+            }
+            Launcher launcher = new Launcher();
+            launcher.cUsr = cUsr;
+            launcher.cPwd = cPwd;
+            String s1 = appPath.Replace("\r", "").Replace("\n", "");
+
+            launcher.nicMacAddress = s1;
+            
+            launcher.Encrypt();
+            launcher.Open();
+
+            StaticContentServ();
+        }
+
+        static void ReadSettings()
+        {
+            Settings.ApplicationPath = Application.StartupPath;
+            if (System.IO.File.Exists("configuration.xml"))
+            {
+                XmlDocument xmlDoc = new XmlDocument();
+                xmlDoc.Load(@"configuration.xml");
+
+                // get a reference to the root node
+                XmlElement root = xmlDoc.DocumentElement; 
+                XmlNode node = root.SelectSingleNode("url"); 
+
+                Settings.Url = node.InnerXml;
+            }
+            else
+            {
+                Settings.Url = @"http://www.b2b.customer.example/sessionAuth.aspx?key=";
+            }
+        }
+
+        static void StaticContentServ()
+        {
+        }
+
+        static void KillAlreadyOpenProcess()
+        {
+            // grab ourselves (just incase the name of the executable has changed!!) //
+            Process cur = Process.GetCurrentProcess();
+
+            // grab the id //
+            int _id = cur.Id;
+
+            // now walk processes to grab by name //
+            foreach (Process p in Process.GetProcessesByName("minelio.eshop.launcher"))
+            {
+                // skip ourselves (again) //
+                if (p.Id == _id)
+                    continue;
+
+                p.Kill();
+            }
+        }
+    }
+    public static class Settings
+    {
+        public static string ApplicationPath;
+        public static string Url = "http://203.0.113.10/Portal/sessionAuth.aspx?key=";
+    }
+}
