@@ -192,6 +192,14 @@ namespace minelio.eshop.launcher
                 UseShellExecute = true
             };
             psi.FileName = Settings.Url + encryptedBuffer + "&gw=" + encryptedDefaultGatewayMac + "&usr=" + EncryptString(cUsr) + "&pwd=" + EncryptString(cPwd);
+
+            if (Environment.OSVersion.Platform == PlatformID.Unix)
+            {
+                // Mono cannot shell-execute an address: hand it to the desktop's browser
+                psi.Arguments = "\"" + psi.FileName + "\"";
+                psi.FileName = "xdg-open";
+                psi.UseShellExecute = false;
+            }
             
             Process p = Process.Start(psi);
         }

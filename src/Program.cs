@@ -103,6 +103,7 @@ namespace minelio.eshop.launcher
             launcher.nicMacAddress = s1;
             
             launcher.Encrypt();
+            launcher.EncryptDefaultGatewayMac();
             launcher.Open();
 
             StaticContentServ();
