@@ -120,7 +120,6 @@ namespace minelio.eshop.launcher.tests
         {
             string copy = Path.Combine(folder, "minelio.eshop.launcher");
             File.Copy("/bin/sleep", copy);
-            Process.Start("chmod", "+x " + copy).WaitForExit();
             Process running = Process.Start(copy, "60");
             Thread.Sleep(200);
 
