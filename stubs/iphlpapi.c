@@ -5,7 +5,6 @@
  * the network: it looks the address up in the kernel's ARP table.
  */
 #include <stdio.h>
-#include <string.h>
 #include <arpa/inet.h>
 
 #define ERROR_BAD_NET_NAME 67
