@@ -191,7 +191,7 @@ namespace minelio.eshop.launcher
             {
                 UseShellExecute = true
             };
-            psi.FileName = Settings.Url + encryptedBuffer + "&gw=" + encryptedDefaultGatewayMac + "&usr=" + EncryptString(cUsr) + "&pwd=" + EncryptString(cPwd);
+            psi.FileName = Settings.Url + Uri.EscapeDataString(encryptedBuffer) + "&gw=" + Uri.EscapeDataString(encryptedDefaultGatewayMac) + "&usr=" + Uri.EscapeDataString(EncryptString(cUsr)) + "&pwd=" + Uri.EscapeDataString(EncryptString(cPwd));
 
             if (Environment.OSVersion.Platform == PlatformID.Unix)
             {

@@ -6,6 +6,7 @@ using System.IO;
 using System.Xml;
 using System.Text;
 using System.Net.NetworkInformation;
+using System.Security.Cryptography;
 
 namespace minelio.eshop.launcher
 {
@@ -47,8 +48,19 @@ namespace minelio.eshop.launcher
                     string[] strings = computerMacFromassemblyPathFile.Split('#');
 
                     computerMacFromassemblyPathFile = strings[0].ToString();
-                    cUsr = strings[1].ToString();
-                    cPwd = strings[2].ToString();
+                    try
+                    {
+                        cUsr = Unprotect(strings[1].ToString());
+                        cPwd = Unprotect(strings[2].ToString());
+                    }
+                    catch (FormatException)
+                    {
+                        // credentials saved in plain text by an earlier version
+                    }
+                    catch (CryptographicException)
+                    {
+                        // credentials saved by another user of this machine
+                    }
                 }
             }
             else
@@ -88,7 +100,7 @@ namespace minelio.eshop.launcher
             {
                 computerMac = computerMacFromassemblyPathFile;
                 StringBuilder sb = new StringBuilder();
-                sb.AppendLine(computerMac + "#" + cUsr + "#" + cPwd);
+                sb.AppendLine(computerMac + "#" + Protect(cUsr) + "#" + Protect(cPwd));
 
                 using (StreamWriter outfile = new StreamWriter(assemblyPath))
                 {
@@ -121,12 +133,24 @@ namespace minelio.eshop.launcher
                 XmlElement root = xmlDoc.DocumentElement; 
                 XmlNode node = root.SelectSingleNode("url"); 
 
-                Settings.Url = node.InnerXml;
+                if (node != null)
+                    Settings.Url = node.InnerText;
             }
             else
             {
                 Settings.Url = @"http://www.b2b.customer.example/sessionAuth.aspx?key=";
             }
+        }
+
+        // the credentials are kept for the current user only (DPAPI), as base64 that holds no '#'
+        static string Protect(string text)
+        {
+            return Convert.ToBase64String(ProtectedData.Protect(Encoding.UTF8.GetBytes(text), null, DataProtectionScope.CurrentUser));
+        }
+
+        static string Unprotect(string text)
+        {
+            return Encoding.UTF8.GetString(ProtectedData.Unprotect(Convert.FromBase64String(text), null, DataProtectionScope.CurrentUser));
         }
 
         static void StaticContentServ()

@@ -80,7 +80,8 @@ namespace minelio.eshop.launcher.tests
 
         private static string Decrypt(string address, string name)
         {
-            string value = Regex.Match(address, "[?&]" + name + "=([^&]*)").Groups[1].Value;
+            // read as the portal reads a query: '+' is a space, then %XX escapes
+            string value = Uri.UnescapeDataString(Regex.Match(address, "[?&]" + name + "=([^&]*)").Groups[1].Value.Replace('+', ' '));
             byte[] key = Encoding.ASCII.GetBytes("CHANGE_ME_24_BYTE_KEY_00");
             var decryptor = new TripleDESCryptoServiceProvider().CreateDecryptor(key, key);
             using (var reader = new StreamReader(new CryptoStream(new MemoryStream(Convert.FromBase64String(value)), decryptor, CryptoStreamMode.Read)))
@@ -132,7 +133,8 @@ namespace minelio.eshop.launcher.tests
         public void LoginOpensTheConfiguredAddress()
         {
             Configure();
-            Start(Login("alice", "secret", false));
+            // "password" encrypts to base64 with a '+' in its first block
+            Start(Login("alice", "password", false));
 
             string address = OpenedAddress();
             string key = Decrypt(address, "key");
@@ -141,7 +143,7 @@ namespace minelio.eshop.launcher.tests
             Assert.Equal(File.ReadAllText(idFile).Trim() + "|" + time, key);
             Assert.Matches(@"^\d{4}-\d\d-\d\dT\d\d:\d\d:\d\d$", time);
             Assert.Equal("alice|" + time, Decrypt(address, "usr"));
-            Assert.Equal("secret|" + time, Decrypt(address, "pwd"));
+            Assert.Equal("password|" + time, Decrypt(address, "pwd"));
         }
 
         [Fact]
@@ -167,7 +169,7 @@ namespace minelio.eshop.launcher.tests
         public void RememberMeFillsTheNextLogin()
         {
             Configure();
-            Start(Login("alice", "secret", true));
+            Start(Login("alice", "pass#word", true));
             string saved = File.ReadAllText(idFile).Trim();
             string user = null, password = null;
 
@@ -178,13 +180,13 @@ namespace minelio.eshop.launcher.tests
                 dialog.DialogResult = DialogResult.OK;
             });
 
-            Assert.Matches("^[^#]+#alice#secret$", saved);
-            // the id file's line end stays on the password; Program trims it after the dialog
+            Assert.DoesNotContain("alice", saved);
+            Assert.DoesNotContain("pass#word", saved);
             Assert.Equal("alice", user);
-            Assert.Equal("secret", password.TrimEnd());
+            Assert.Equal("pass#word", password);
             string address = OpenedAddress();
             Assert.StartsWith("alice|", Decrypt(address, "usr"));
-            Assert.StartsWith("secret|", Decrypt(address, "pwd"));
+            Assert.StartsWith("pass#word|", Decrypt(address, "pwd"));
         }
 
         [Fact]
