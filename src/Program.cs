@@ -23,31 +23,31 @@ namespace minelio.eshop.launcher
 
             Application.EnableVisualStyles();
             string computerMac;
-            string cmpDisabled = System.Environment.ExpandEnvironmentVariables("%CommonProgramFiles%\\Solvetro.Launcher");
+            string launcherFolder = System.Environment.ExpandEnvironmentVariables("%CommonProgramFiles%\\Solvetro.Launcher");
 
-            string assemblyPath = cmpDisabled + @"\" + Process.GetCurrentProcess().ProcessName + ".txt";
+            string idFilePath = launcherFolder + @"\" + Process.GetCurrentProcess().ProcessName + ".txt";
 
-            if (!Directory.Exists(cmpDisabled))
+            if (!Directory.Exists(launcherFolder))
             {
-                Directory.CreateDirectory(cmpDisabled);
+                Directory.CreateDirectory(launcherFolder);
             }
 
-            string computerMacFromassemblyPathFile = "";
+            string computerMacFromIdFile = "";
             string cUsr = "";
             string cPwd = "";
 
-            if (File.Exists(assemblyPath))
+            if (File.Exists(idFilePath))
             {
-                using (StreamReader reader = new StreamReader(assemblyPath))
+                using (StreamReader reader = new StreamReader(idFilePath))
                 {
-                    computerMacFromassemblyPathFile = reader.ReadToEnd();
+                    computerMacFromIdFile = reader.ReadToEnd();
                 }
 
-                if (computerMacFromassemblyPathFile.Contains("#"))
+                if (computerMacFromIdFile.Contains("#"))
                 {
-                    string[] strings = computerMacFromassemblyPathFile.Split('#');
+                    string[] strings = computerMacFromIdFile.Split('#');
 
-                    computerMacFromassemblyPathFile = strings[0].ToString();
+                    computerMacFromIdFile = strings[0].ToString();
                     try
                     {
                         cUsr = Unprotect(strings[1].ToString());
@@ -71,11 +71,11 @@ namespace minelio.eshop.launcher
                 GuidString = GuidString.Replace("+", "");
                 computerMac = GuidString;
 
-                computerMacFromassemblyPathFile = computerMac;
+                computerMacFromIdFile = computerMac;
                 StringBuilder sb = new StringBuilder();
                 sb.AppendLine(computerMac);
 
-                using (StreamWriter outfile = new StreamWriter(assemblyPath))
+                using (StreamWriter outfile = new StreamWriter(idFilePath))
                 {
                     outfile.Write(sb.ToString());
                 }
@@ -85,7 +85,7 @@ namespace minelio.eshop.launcher
             userAuth.textUsername.Text = cUsr;
             userAuth.textPassword.Text = cPwd;
 
-            string appPath = computerMacFromassemblyPathFile;
+            string appPath = computerMacFromIdFile;
             userAuth.ShowDialog();
 
             if (userAuth.DialogResult != DialogResult.OK
@@ -98,11 +98,11 @@ namespace minelio.eshop.launcher
 
             if (userAuth.checkBoxRememberme.Checked)
             {
-                computerMac = computerMacFromassemblyPathFile;
+                computerMac = computerMacFromIdFile;
                 StringBuilder sb = new StringBuilder();
                 sb.AppendLine(computerMac + "#" + Protect(cUsr) + "#" + Protect(cPwd));
 
-                using (StreamWriter outfile = new StreamWriter(assemblyPath))
+                using (StreamWriter outfile = new StreamWriter(idFilePath))
                 {
                     outfile.Write(sb.ToString());
                 }
