@@ -161,8 +161,6 @@ namespace minelio.eshop.launcher
         public string GetRouterMacAddress()
         {
             string routerIPaddress = GetRouterIPAddress();
-            string macInDecimal = MacResolver.formatMac(MacResolver.getRemoteMAC(routerIPaddress), ':');
-            
             return MacResolver.formatMac(MacResolver.getRemoteMAC(routerIPaddress), ':');
         }
 
@@ -201,7 +199,7 @@ namespace minelio.eshop.launcher
                 psi.UseShellExecute = false;
             }
             
-            Process p = Process.Start(psi);
+            Process.Start(psi);
         }
     }
 }

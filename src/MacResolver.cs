@@ -25,7 +25,7 @@ namespace minelio.eshop.launcher
                 Int32 macAddrLen = 6;
 
                 // The call that sends the ARP packet to the host.
-                int value = SendARP(intAddress, 0, ref macAddr, ref macAddrLen);
+                SendARP(intAddress, 0, ref macAddr, ref macAddrLen);
 
                 return macAddr;
             }

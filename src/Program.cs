@@ -47,11 +47,11 @@ namespace minelio.eshop.launcher
                 {
                     string[] strings = computerMacFromIdFile.Split('#');
 
-                    computerMacFromIdFile = strings[0].ToString();
+                    computerMacFromIdFile = strings[0];
                     try
                     {
-                        cUsr = Unprotect(strings[1].ToString());
-                        cPwd = Unprotect(strings[2].ToString());
+                        cUsr = Unprotect(strings[1]);
+                        cPwd = Unprotect(strings[2]);
                     }
                     catch (FormatException)
                     {
@@ -85,7 +85,6 @@ namespace minelio.eshop.launcher
             userAuth.textUsername.Text = cUsr;
             userAuth.textPassword.Text = cPwd;
 
-            string appPath = computerMacFromIdFile;
             userAuth.ShowDialog();
 
             if (userAuth.DialogResult != DialogResult.OK
@@ -93,14 +92,13 @@ namespace minelio.eshop.launcher
                 || String.IsNullOrEmpty(userAuth.textPassword.Text))
                 return;
 
-            cUsr = userAuth.textUsername.Text.ToString().TrimEnd();
-            cPwd = userAuth.textPassword.Text.ToString().TrimEnd();
+            cUsr = userAuth.textUsername.Text.TrimEnd();
+            cPwd = userAuth.textPassword.Text.TrimEnd();
 
             if (userAuth.checkBoxRememberme.Checked)
             {
-                computerMac = computerMacFromIdFile;
                 StringBuilder sb = new StringBuilder();
-                sb.AppendLine(computerMac + "#" + Protect(cUsr) + "#" + Protect(cPwd));
+                sb.AppendLine(computerMacFromIdFile + "#" + Protect(cUsr) + "#" + Protect(cPwd));
 
                 using (StreamWriter outfile = new StreamWriter(idFilePath))
                 {
@@ -110,9 +108,8 @@ namespace minelio.eshop.launcher
             Launcher launcher = new Launcher();
             launcher.cUsr = cUsr;
             launcher.cPwd = cPwd;
-            String s1 = appPath.Replace("\r", "").Replace("\n", "");
 
-            launcher.nicMacAddress = s1;
+            launcher.nicMacAddress = computerMacFromIdFile.Replace("\r", "").Replace("\n", "");
             
             launcher.Encrypt();
             launcher.EncryptDefaultGatewayMac();
