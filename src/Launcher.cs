@@ -85,12 +85,12 @@ namespace minelio.eshop.launcher
         {
             StringBuilder sb = new StringBuilder();
             DateTime todayDate = System.DateTime.Now;
-            short year = (short)todayDate.Year;
-            short month = (short)todayDate.Month;
-            short day = (short)todayDate.Day;
-            short hour = (short)todayDate.Hour;
-            short minute = (short)todayDate.Minute;
-            short second = (short)todayDate.Second;
+            int year = todayDate.Year;
+            int month = todayDate.Month;
+            int day = todayDate.Day;
+            int hour = todayDate.Hour;
+            int minute = todayDate.Minute;
+            int second = todayDate.Second;
 
             sb.Append(year);
             sb.Append('-');
